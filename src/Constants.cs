@@ -1,0 +1,78 @@
+using Assets.Scripts.Managers;
+using UnityEngine;
+
+namespace Assets.Scripts
+{
+	/// <summary>
+	/// Unity stores enums as integers, so reordering these changes saved values.
+	/// </summary>
+	public enum BuildMode
+	{
+		Development,
+		Production
+	}
+
+	public enum Language
+	{
+		English,
+		German,
+		Italian,
+		French,
+		Other
+	}
+
+	public enum TargetPlatform
+	{
+		Android,
+		iOS
+	}
+
+	public enum DebugBannerAlignment
+	{
+		Ignore,
+		Top,
+		Bottom
+	}
+
+	public enum BannerState
+	{
+		NoBanner,
+		Top,
+		Bottom
+	}
+
+	public enum CardSuit
+	{
+		Hearts,
+		Diamonds,
+		Spades,
+		Clubs
+	}
+
+	public enum FlowerSize
+	{
+		Small,
+		Medium,
+		Big
+	}
+
+	public enum CardPlace
+	{
+		Field,
+		Remainder,
+		Base
+	}
+
+	public enum LastMove
+	{
+		None,
+		FromField,
+		FromRemainder
+	}
+
+	public enum InARowPosition
+	{
+		Top,
+		Bottom
+	}
+}
