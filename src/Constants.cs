@@ -24,7 +24,8 @@ namespace Assets.Scripts
 	public enum TargetPlatform
 	{
 		Android,
-		iOS
+		iOS,
+		Editor
 	}
 
 	public enum DebugBannerAlignment
@@ -47,6 +48,23 @@ namespace Assets.Scripts
 		Diamonds,
 		Spades,
 		Clubs
+	}
+
+	public enum CardRank
+	{
+		Ace = 1,
+		Two,
+		Three,
+		Four,
+		Five,
+		Six,
+		Seven,
+		Eight,
+		Nine,
+		Ten,
+		Jack,
+		Queen,
+		King
 	}
 
 	public enum FlowerSize

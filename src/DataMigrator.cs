@@ -61,7 +61,7 @@ namespace Assets.Scripts
 
         private static string GetDataPath()
         {            
-            return string.Empty;
+            return Path.Combine(Application.persistentDataPath, "data.xml");
         }
 
         private void MigrateOldData()

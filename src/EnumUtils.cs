@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace Assets.Scripts
 {
-    public class EnumUtils
+    public static class EnumUtils
     {
         public static IEnumerable<CardSuit> GetCardSuitValues()
         {
@@ -18,7 +18,7 @@ namespace Assets.Scripts
         }
 
         /// <returns>True if cards are going after each other, like 10, 11. For ex. 13, 1 is also a sequence.</returns>
-        public static bool IsAdjacent(CardRank rank1, CardRank rank2)
+        public static bool IsAdjacent(this CardRank rank1, CardRank rank2)
         {
             // Ranks wrap around, so a distance of 12 also counts, e.g. 13 and 1.
             var delta = Mathf.Abs((int) rank1 - (int) rank2);

@@ -52,9 +52,9 @@ namespace Assets.Scripts
         {
             string id = levelStructure.Number.ToString();
 
-            // RU levels keep the bare number as the key, for example "14", while other languages
-            // are suffixed, for example "14-EN", so each language keeps its own save.
-            if (levelStructure.Language != Language.RU)
+            // English levels keep the bare number as the key, for example "14", while other
+            // languages are suffixed, for example "14-German", so each language keeps its own save.
+            if (levelStructure.Language != Language.English)
                 id = id + "-" + levelStructure.Language;
             
             return id;

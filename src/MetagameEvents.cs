@@ -1,5 +1,5 @@
 using Assets.Scripts.Data;
-using AATKitBinding;
+using static AATKitBinding;
 using Assets.Scripts.Managers;
 using Assets.Scripts.Utils.GameEvents;
 using Assets.Scripts.Views;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Cards;
 using Assets.Scripts.Data;
 using Assets.Scripts.Managers;
 using Assets.Scripts.Utils;
@@ -8,7 +7,6 @@ using Assets.Scripts.Utils.GameEvents;
 using Assets.Scripts.Utils.Views;
 using Assets.Scripts.Views;
 using UnityEngine;
-using EventArgs = Assets.Scripts.Utils.GameEvents.EventArgs;
 
 namespace Assets.Scripts.Butterflies
 {

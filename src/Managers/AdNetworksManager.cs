@@ -138,7 +138,7 @@ namespace Assets.Scripts.Managers
         {
             // Only the Android 800x1280 screen uses the fixed 320x53 size; every other screen uses
             // automatic sizing.
-            if (Target.Platform == Platform.Android && Screen.width == 800 && Screen.height == 1280)
+            if (Target.Platform == TargetPlatform.Android && Screen.width == 800 && Screen.height == 1280)
             {
                 return AATKitBinding.PlacementSize.Banner320x53;
             }

@@ -2,7 +2,6 @@ using Assets.Scripts.Data;
 using Assets.Plugins.EntityToPlayerPrefs;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.GameEvents;
-using Assets.Scripts.Utils.Utils;
 using System;
 using UnityEngine;
 
@@ -41,7 +40,7 @@ namespace Assets.Scripts.Managers
 
         public void Awake()
         {
-            if (this.BuildMode == BuildingMode.Debug)
+            if (this.BuildMode == BuildMode.Development)
             {
                 this.Content.SetActive(false);
                 InitializeLogsHandling();

@@ -6,7 +6,6 @@ using Assets.Scripts.Data;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.GameEvents;
 using Assets.Scripts.Views;
-using Assets.Scripts.Views.Map;
 using UnityEngine;
 using UnityEngine.UI;
 

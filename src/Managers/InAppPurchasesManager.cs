@@ -146,7 +146,7 @@ namespace Assets.Scripts.Managers
 
                     MetagameEvents.GotRestorePurchasesResult.Publish(wasAnyPurchase
                         ? RestorePurchasesResult.Success
-                        : RestorePurchasesResult.AllReadyInCurrentUser);
+                        : RestorePurchasesResult.NoAnyPurchases);
                 }
                 else
                 {

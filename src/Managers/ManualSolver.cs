@@ -3,6 +3,7 @@ using Assets.Scripts.Data;
 using Assets.Scripts.Managers;
 using Assets.Scripts.Tutorial;
 using Assets.Scripts.Utils;
+using Assets.Scripts.Utils.GameEvents;
 using TweenPeaks.Tweens;
 using System.Linq;
 

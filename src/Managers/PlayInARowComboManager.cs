@@ -1,5 +1,6 @@
 using Assets.Scripts.Data;
 using Assets.Scripts.Utils;
+using Assets.Scripts.Utils.GameEvents;
 using UnityEngine;
 
 namespace Assets.Scripts.Managers

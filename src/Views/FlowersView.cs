@@ -1,5 +1,4 @@
 using Assets.Scripts.Data;
-using Assets.Scripts.Logic;
 using Assets.Scripts.Managers;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.Views;

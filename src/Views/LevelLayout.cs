@@ -1,7 +1,5 @@
 using Assets.Scripts.Data;
-using Assets.Scripts.Logic;
 using Assets.Scripts.Utils;
-using Messages;
 using TweenPeaks;
 using UnityEngine;
 using UnityEngine.UI;

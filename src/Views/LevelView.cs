@@ -4,7 +4,6 @@ using Assets.Scripts.Data;
 using Assets.Scripts.Managers;
 using Assets.Scripts.Tutorial;
 using Assets.Scripts.Utils;
-using Assets.Scripts.Utils.Analytics;
 using Assets.Scripts.Utils.GameEvents;
 using Assets.Scripts.Utils.Views;
 using TweenPeaks.Tweens;
@@ -91,7 +90,7 @@ namespace Assets.Scripts.Views
 
             // The tutorial always lays the field out as if no banner were present, whatever the
             // real banner state.
-            BannerFieldOffset.SetLocalY(ScreenParameters.FieldYOffset.Get((Mode == LevelViewMode.Tutorial) ? BannerState.Absent : BannerState));
+            BannerFieldOffset.SetLocalY(ScreenParameters.FieldYOffset.Get((Mode == LevelViewMode.Tutorial) ? BannerState.NoBanner : BannerState));
             LevelXText.gameObject.SetActive(false);
             UpdateRemainderCardsAmount();
 			

@@ -1,5 +1,4 @@
 using Assets.Scripts.Data;
-using Assets.Scripts.Logic;
 using UnityEngine;
 using UnityEngine.UI;
 

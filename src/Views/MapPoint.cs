@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Assets.Scripts.Data;
-using Assets.Scripts.Utils.Analytics;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using Assets.Scripts.Managers;
 using Assets.Scripts.Tutorial;
-using Assets.Scripts.Utils.Analytics;
 using Assets.Scripts.Utils.GameEvents;
 using Assets.Scripts.Utils.Views;
 using UnityEngine;

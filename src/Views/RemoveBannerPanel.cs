@@ -1,4 +1,4 @@
-using AATKitBinding;
+using static AATKitBinding;
 using Assets.Scripts.Managers;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.GameEvents;
