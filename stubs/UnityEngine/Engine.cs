@@ -99,8 +99,11 @@ namespace UnityEngine
         }
 
         /// <summary>Tells every script that the application is paused or resumed.</summary>
+        public static bool IsPaused { get; private set; }
+
         public static void Pause(bool isPaused)
         {
+            IsPaused = isPaused;
             Behaviours.ToList().Where(a => a.isActiveAndEnabled).ToList().ForEach(a => SendMessage(a, "OnApplicationPause", isPaused));
         }
 
