@@ -70,7 +70,7 @@ namespace Host
             button.onClick.AddListener(() => onClick());
             if (hasLabel)
             {
-                MakeText("Label", button.transform);
+                button.gameObject.AddComponent<Text>();
             }
             if (!_buttons.ContainsKey(name))
             {
@@ -185,9 +185,9 @@ namespace Host
             var gameFlow = Manager("GameFlowManager").AddComponent<GameFlowManager>();
             Manager("InAppPurchasesManager").AddComponent<InAppPurchasesManager>();
             var generator = Manager("LevelGenerator").AddComponent<LevelGenerator>();
+            var combo = Manager("PlayInARowComboManager").AddComponent<PlayInARowComboManager>();
             var solver = Manager("ManualSolver").AddComponent<ManualSolver>();
             var otherApps = Manager("OtherAppsManager").AddComponent<OtherAppsManager>();
-            var combo = Manager("PlayInARowComboManager").AddComponent<PlayInARowComboManager>();
             var productLinks = Manager("ProductLinksManager").AddComponent<ProductLinksManager>();
             var review = Manager("ReviewManager").AddComponent<ReviewManager>();
             var winAnimator = Manager("WinAnimator").AddComponent<WinAnimator>();

@@ -125,10 +125,14 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 
+        /// <summary>This object is always searched; its children only while active, unless asked.</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
-            var result = new List<T>();
-            CollectComponents(result, includeInactive);
+            var result = new List<T>(GetComponents<T>());
+            foreach (var child in transform._children.ToList())
+            {
+                child.gameObject.CollectComponents(result, includeInactive);
+            }
             return result.ToArray();
         }
 

@@ -9,6 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Runtime.Loader;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -72,7 +73,7 @@ namespace UnityEngine
             if (_assetTypes == null)
             {
                 _assetTypes = new Dictionary<string, Type>();
-                foreach (var type in AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes()).Where(a => typeof(ScriptableObject).IsAssignableFrom(a)))
+                foreach (var type in AssemblyLoadContext.GetLoadContext(typeof(Resources).Assembly).Assemblies.SelectMany(a => a.GetTypes()).Where(a => typeof(ScriptableObject).IsAssignableFrom(a)))
                 {
                     _assetTypes[type.Name] = type;
                     _assetTypes[type.FullName] = type;
