@@ -109,7 +109,9 @@ namespace Host
                     Wait(0.1f);
                     break;
                 case "slide":
-                    Find(words[1]).GetComponent<Slider>().value = Number(2);
+                    var slid = Find(words[1]);
+                    if (slid.GetComponent<Dropdown>() != null) slid.GetComponent<Dropdown>().value = (int)Number(2);
+                    else slid.GetComponent<Slider>().value = Number(2);
                     Wait(0.1f);
                     break;
                 case "key":
@@ -153,7 +155,7 @@ namespace Host
         {
             var found = Descendants(GameObject.Find("Canvas").transform)
                 .Where(a => a.gameObject.activeInHierarchy && ("/" + PathOf(a)).EndsWith("/" + path))
-                .Where(a => a.GetComponent<Button>() != null || a.GetComponent<Slider>() != null || a.GetComponents<IEventSystemHandler>().Any())
+                .Where(a => a.GetComponent<Button>() != null || a.GetComponent<Slider>() != null || a.GetComponent<Dropdown>() != null || a.GetComponents<IEventSystemHandler>().Any())
                 .ToList();
             if (found.Count != 1)
             {
@@ -191,6 +193,8 @@ namespace Host
                     Console.WriteLine("  butterfly " + name);
                 if (image != null && image.sprite != null && image.color.a > 0.05f && transform.parent.name != "Rotation")
                     Console.WriteLine(string.Format("  image {0}: {1}{2}", name, image.sprite.name, image.color.a < 1 ? string.Format(" (alpha {0:0.##})", image.color.a) : string.Empty));
+                if (transform.GetComponent<Dropdown>() != null)
+                    Console.WriteLine(string.Format("  dropdown {0}: {1}", name, string.Join(", ", transform.GetComponent<Dropdown>().options.Select((a, i) => (i == transform.GetComponent<Dropdown>().value ? "*" : string.Empty) + a.text))));
                 if (transform.GetComponent<Slider>() != null)
                     Console.WriteLine(string.Format("  slider {0}: {1:0.##}", name, transform.GetComponent<Slider>().value));
                 if (transform.GetComponent<RawImage>()?.texture != null)

@@ -235,6 +235,10 @@ namespace Host
             combo.CardPlaySequences = Enumerable.Range(1, 3).Select(a => Resources.Load<SoundEffectsSequence>("Sounds/CardPlaySequence" + a)).ToArray();
             solver.TutorialManager = tutorial;
             winAnimator.MoveTime = 0.5f;
+            review.FirstAttemptLevelNumber = 5;
+            review.FirstAttemptDoubleWins = 2;
+            review.SecondAttemptLevelNumber = 10;
+            review.SecondAttemptDoubleWins = 4;
 
             // Menu.
             menu.LevelsMapView = map;
