@@ -150,17 +150,20 @@ namespace Host
 
         private static string PathOf(Transform transform) => transform.parent == null ? transform.name : PathOf(transform.parent) + "/" + transform.name;
 
+        /// <summary>The path as show prints it: without the Canvas, the views' Content and their layouts.</summary>
+        private static string ShownPath(Transform transform) => string.Join("/", PathOf(transform).Split('/').Where(a => a != "Content" && !a.StartsWith("Layout")).Skip(2));
+
         /// <summary>The active object whose path ends with the given names, e.g. Start or Level/Back.</summary>
         private static GameObject Find(string path)
         {
             var found = Descendants(GameObject.Find("Canvas").transform)
-                .Where(a => a.gameObject.activeInHierarchy && ("/" + PathOf(a)).EndsWith("/" + path))
+                .Where(a => a.gameObject.activeInHierarchy && ("/" + ShownPath(a)).EndsWith("/" + path))
                 .Where(a => a.GetComponent<Button>() != null || a.GetComponent<Slider>() != null || a.GetComponent<Dropdown>() != null || a.GetComponents<IEventSystemHandler>().Any())
                 .ToList();
             if (found.Count != 1)
             {
                 throw new ArgumentException(found.Count == 0 ? "Nothing active to use at " + path + "." :
-                    path + " is ambiguous: " + string.Join(", ", found.Select(PathOf)));
+                    path + " is ambiguous: " + string.Join(", ", found.Select(ShownPath)));
             }
             return found[0].gameObject;
         }
@@ -181,7 +184,7 @@ namespace Host
             Console.WriteLine("screen: " + string.Join(", ", views.Select(a => a.name)));
             foreach (var transform in Descendants(GameObject.Find("Canvas").transform).Where(a => a.gameObject.activeInHierarchy))
             {
-                var name = string.Join("/", PathOf(transform).Split('/').Where(a => a != "Content" && !a.StartsWith("Layout")).Skip(2));
+                var name = ShownPath(transform);
                 var text = transform.GetComponent<Text>();
                 var image = transform.GetComponent<Image>();
                 var button = transform.GetComponent<Button>();
@@ -190,7 +193,7 @@ namespace Host
                 if (button != null)
                     Console.WriteLine("  button " + name + (button.interactable ? string.Empty : " (locked)"));
                 if (transform.GetComponent<Assets.Scripts.Butterflies.Butterfly>() != null)
-                    Console.WriteLine("  butterfly " + name);
+                    Console.WriteLine(string.Format("  butterfly {0} at ({1:0}, {2:0})", name, transform.position.x, transform.position.y));
                 if (image != null && image.sprite != null && image.color.a > 0.05f && transform.parent.name != "Rotation")
                     Console.WriteLine(string.Format("  image {0}: {1}{2}", name, image.sprite.name, image.color.a < 1 ? string.Format(" (alpha {0:0.##})", image.color.a) : string.Empty));
                 if (transform.GetComponent<Dropdown>() != null)
@@ -221,10 +224,11 @@ namespace Host
             }
         }
 
-        /// <summary>A card as "id:face", "id:##" face down; a face drawn from a localized mesh shows its mesh.</summary>
+        /// <summary>A card as "id:face", "id:##" face down, "~" after it while hidden; a face drawn from a
+        /// localized mesh shows its mesh.</summary>
         private static string Face(Card card)
         {
-            var face = card.IsOpened ? card.CardInfo?.Id ?? "?" : "##";
+            var face = (card.IsOpened ? card.CardInfo?.Id ?? "?" : "##") + (card.transform.GetChild(0).gameObject.activeSelf ? string.Empty : "~");
             var renderer = card.FilterMesh.GetComponent<MeshRenderer>();
             if (card.IsOpened && renderer.sharedMaterials[0].name == "CardLetters")
             {

@@ -85,6 +85,18 @@ namespace Tests
 
         public string ShownLine(string prefix) => Shown.FirstOrDefault(a => a.StartsWith("  " + prefix));
 
+        /// <summary>Saved data as an earlier game would have left it.</summary>
+        public Game Saved(params string[] keysAndValues)
+        {
+            var prefs = new Dictionary<string, string>();
+            for (var i = 0; i < keysAndValues.Length; i += 2)
+            {
+                prefs[keysAndValues[i]] = keysAndValues[i + 1];
+            }
+            File.WriteAllText(Path.Combine(DataPath, "playerprefs.json"), System.Text.Json.JsonSerializer.Serialize(prefs));
+            return this;
+        }
+
         public Dictionary<string, string> Prefs()
         {
             var file = Path.Combine(DataPath, "playerprefs.json");
@@ -124,7 +136,7 @@ namespace Tests
                 return null;
             }
             var rank = Rank(baseTop);
-            var playable = field.FirstOrDefault(a => !a.EndsWith("##") && Math.Abs(Rank(a) - rank) % 12 == 1);
+            var playable = field.FirstOrDefault(a => !a.Contains("##") && Math.Abs(Rank(a) - rank) % 12 == 1);
             if (playable != null)
             {
                 return "card " + playable.Split(':')[0];

@@ -20,7 +20,7 @@ namespace Tests
             {
                 Assert.Equal(new[] { 3, 6, 9, 10 }, Field(game).Select(a => a.Split(' ').Length - 3));
                 Assert.All(Row(game, 3), a => Assert.DoesNotContain("##", a));
-                Assert.All(Field(game).Take(3).SelectMany(a => a.Split(' ').Skip(3)), a => Assert.EndsWith("##", a));
+                Assert.All(Field(game).Take(3).SelectMany(a => a.Split(' ').Skip(3)), a => Assert.Contains("##", a));
                 Assert.Equal(1, game.ShownLine("base:").Split(' ').Length - 3);
                 Assert.Equal("  remainder: 23 cards, top 51:##", game.ShownLine("remainder:"));
 
@@ -37,11 +37,11 @@ namespace Tests
                 Assert.Equal("  remainder: 22 cards, top 50:##", game.ShownLine("remainder:"));
                 Assert.EndsWith(" 51:" + game.ShownLine("base:").Split(':').Last(), game.ShownLine("base:"));
 
-                foreach (var command in game.Greedy(g => Row(g, 2).Any(a => !a.EndsWith("##"))))
+                foreach (var command in game.Greedy(g => Row(g, 2).Any(a => !a.Contains("##"))))
                 {
                     yield return command;
                 }
-                var opened = Row(game, 2).First(a => !a.EndsWith("##"));
+                var opened = Row(game, 2).First(a => !a.Contains("##"));
                 var id = int.Parse(opened.Split(':')[0]);
                 Assert.DoesNotContain(Row(game, 3), a => a.StartsWith((id + 9) + ":") || a.StartsWith((id + 10) + ":"));
             }
