@@ -1,5 +1,6 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing). No store is reached: it initialises with the
-// configured products and answers every purchase unpaid; only a test's own call to
+// configured products and answers every purchase unpaid, a second later as a store would; only a
+// test's own call to
 // StoreStandIn.AnswerPaid makes it answer paid. Apple restore replays what was bought in this
 // session, then calls back true.
 using System;
@@ -136,7 +137,7 @@ namespace UnityEngine.Purchasing
                     {
                         _listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
                     }
-                });
+                }, 1);
             }
 
             public void RestoreTransactions(Action<bool> callback)

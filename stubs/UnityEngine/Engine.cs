@@ -14,7 +14,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> Objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
         private static readonly List<Object> _toDestroy = new List<Object>();
-        private static readonly List<Action> _posted = new List<Action>();
+        private static readonly List<(float Time, Action Action)> _posted = new List<(float, Action)>();
         private static readonly Dictionary<int, Action> _scenes = new Dictionary<int, Action>();
         private static readonly Dictionary<(Type, string), MethodInfo> _messages = new Dictionary<(Type, string), MethodInfo>();
         private static int? _sceneToLoad;
@@ -53,12 +53,12 @@ namespace UnityEngine
 
         internal static void LoadSceneLater(int buildIndex) => _sceneToLoad = buildIndex;
 
-        /// <summary>Runs the action on the main thread at the start of the next frame.</summary>
-        public static void Post(Action action)
+        /// <summary>Runs the action on the main thread at the start of a later frame, after the delay if any.</summary>
+        public static void Post(Action action, float delay = 0)
         {
             lock (_posted)
             {
-                _posted.Add(action);
+                _posted.Add((Time.time + delay, action));
             }
         }
 
@@ -66,13 +66,13 @@ namespace UnityEngine
         public static void Step()
         {
             Time.Advance(FrameTime);
-            List<Action> posted;
+            List<(float Time, Action Action)> posted;
             lock (_posted)
             {
-                posted = _posted.ToList();
-                _posted.Clear();
+                posted = _posted.Where(a => a.Time <= Time.time).ToList();
+                _posted.RemoveAll(posted.Contains);
             }
-            posted.ForEach(a => Guard(a));
+            posted.ForEach(a => Guard(a.Action));
             foreach (var behaviour in Behaviours.ToList().Where(a => !a._isStarted && a.isActiveAndEnabled && !a._isDestroyed))
             {
                 behaviour._isStarted = true;
