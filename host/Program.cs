@@ -214,6 +214,7 @@ namespace Host
                 Console.WriteLine("  base: " + string.Join(" ", visuals.BaseRoot.GetComponentsInChildren<Card>().Select(Face)));
                 var remainder = visuals.RemainderRoot.GetComponentsInChildren<Card>();
                 Console.WriteLine(string.Format("  remainder: {0} cards{1}", remainder.Length, remainder.Length > 0 ? ", top " + Face(remainder.Last()) : string.Empty));
+                Console.WriteLine(string.Format("  field scale {0:0.###}, shadows {1}", GameObject.Find("Field").transform.localScale.x, GameObject.Find("Light").GetComponent<Light>().shadows));
                 var flowers = GameObject.Find("FlowerSprites").GetComponentsInChildren<SpriteRenderer>();
                 if (flowers.Any())
                     Console.WriteLine("  flowers: " + string.Join(" ", flowers.Select(a => string.Format("{0}@{1:0.#},{2:0.#}", a.sprite.name, a.transform.localPosition.x, a.transform.localPosition.y))));

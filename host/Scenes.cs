@@ -504,7 +504,7 @@ namespace Host
             debug.LevelView = level;
             debug.ScaledRoot = field.transform;
             debug.Light = light;
-            debug.PreviewModeHideObjects = level.Layouts.Select(a => a.Buttons).Append(level.RemainderCardsAmount.gameObject).ToArray();
+            debug.PreviewModeHideObjects = new[] { debugPanel, fieldItems };
             debug.LogsTextComponent = MakeText("Logs", debugRoot);
             adNetworks.DeviceModel = MakeText("DeviceModel", debugRoot);
             adNetworks.ScreenSize = MakeText("ScreenSize", debugRoot);
