@@ -88,7 +88,6 @@ namespace UnityEngine
         public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
         public static Color white => new Color(1, 1, 1, 1);
-        public static Color black => new Color(0, 0, 0, 1);
         public override string ToString() => string.Format("RGBA({0:F2}, {1:F2}, {2:F2}, {3:F2})", r, g, b, a);
     }
 
@@ -114,7 +113,6 @@ namespace UnityEngine
             get => new Vector2(x + width / 2f, y + height / 2f);
             set { x = value.x - width / 2f; y = value.y - height / 2f; }
         }
-        public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
         public override string ToString() => string.Format("(x:{0:F1}, y:{1:F1}, width:{2:F1}, height:{3:F1})", x, y, width, height);
     }
 
@@ -145,7 +143,5 @@ namespace UnityEngine
 
         /// <summary>Both ends are inclusive, and the ends may come in either order.</summary>
         public static float Range(float min, float max) => min + (float)_random.NextDouble() * (max - min);
-
-        public static float value => (float)_random.NextDouble();
     }
 }

@@ -16,8 +16,6 @@ namespace UnityEngine
 
         public virtual string name { get; set; }
 
-        public int GetInstanceID() => _instanceId;
-
         private static bool IsNull(Object o) => ReferenceEquals(o, null) || o._isDestroyed;
         public static bool operator ==(Object a, Object b) => IsNull(a) || IsNull(b) ? IsNull(a) && IsNull(b) : ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
@@ -83,7 +81,6 @@ namespace UnityEngine
 
         public Transform transform => (Transform)_components[0];
         public GameObject gameObject => this;
-        public string tag { get; set; } = "Untagged";
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
@@ -171,7 +168,6 @@ namespace UnityEngine
         {
             var copy = new GameObject(name, transform is RectTransform ? new[] { typeof(RectTransform) } : new Type[0]);
             copy._activeSelf = _activeSelf;
-            copy.tag = tag;
             map[this] = copy;
             map[transform] = copy.transform;
             copy.transform.CopyTransformFrom(transform);
@@ -216,7 +212,6 @@ namespace UnityEngine
         }
 
         public Transform transform => gameObject.transform;
-        public string tag => gameObject.tag;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
@@ -303,15 +298,6 @@ namespace UnityEngine
             return coroutine;
         }
 
-        public void StopCoroutine(Coroutine coroutine)
-        {
-            if (coroutine != null)
-            {
-                coroutine.IsDone = true;
-                _coroutines.Remove(coroutine);
-            }
-        }
-
         public void StopAllCoroutines()
         {
             _coroutines.ForEach(a => a.IsDone = true);
@@ -326,7 +312,6 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
         public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Activator.CreateInstance(type);
     }
 
@@ -355,8 +340,6 @@ namespace UnityEngine
             get => _parent == null ? localPosition : _parent.TransformPoint(localPosition);
             set => localPosition = _parent == null ? value : _parent.InverseTransformPoint(value);
         }
-
-        public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
 
         public Vector3 TransformPoint(Vector3 point)
         {

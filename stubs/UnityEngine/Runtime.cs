@@ -156,7 +156,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Write(message?.ToString(), string.Empty, LogType.Log);
-        public static void LogWarning(object message) => Write(message?.ToString(), string.Empty, LogType.Warning);
         public static void LogError(object message) => Write(message?.ToString(), Environment.StackTrace, LogType.Error);
         public static void LogException(Exception exception) => Write(exception.GetType().Name + ": " + exception.Message, exception.StackTrace, LogType.Exception);
 
@@ -248,7 +247,6 @@ namespace UnityEngine
         }
 
         public override bool keepWaiting => !_task.IsCompleted;
-        public bool isDone => _task.IsCompleted;
         public string error => _task.IsFaulted ? _task.Exception.GetBaseException().Message : null;
         public byte[] bytes => _task.IsCompletedSuccessfully ? _task.Result : null;
         public string text => bytes == null ? null : System.Text.Encoding.UTF8.GetString(bytes);
