@@ -83,6 +83,7 @@ namespace Host
             {
                 case "click":
                     var target = Find(words[1]);
+                    if (IsLocked(target.transform, words[1])) break;
                     var button = target.GetComponent<Button>();
                     if (button != null)
                     {
@@ -97,6 +98,7 @@ namespace Host
                     break;
                 case "card":
                     var card = FindCard(words[1]);
+                    if (IsLocked(card.transform, words[1])) break;
                     card.OnPointerClick(new PointerEventData { position = Camera.main.WorldToScreenPoint(card.transform.position) });
                     Wait(0.1f);
                     break;
@@ -166,6 +168,21 @@ namespace Host
                     path + " is ambiguous: " + string.Join(", ", found.Select(ShownPath)));
             }
             return found[0].gameObject;
+        }
+
+        /// <summary>True, said in one line, where an active input locker (a click area) is drawn over the
+        /// target and takes its tap: over every card in the world, and on the canvas over what comes
+        /// before it, though not over the target's own children.</summary>
+        private static bool IsLocked(Transform target, string name)
+        {
+            var drawn = Descendants(GameObject.Find("Canvas").transform).ToList();
+            var isLocked = drawn.Skip(drawn.IndexOf(target) + 1).Except(Descendants(target))
+                .Any(a => a.gameObject.activeInHierarchy && a.GetComponent<Assets.Scripts.Utils.ClickArea>() != null);
+            if (isLocked)
+            {
+                Console.WriteLine("Host. Input is locked: " + name + " takes no tap.");
+            }
+            return isLocked;
         }
 
         private static Card FindCard(string id)

@@ -384,6 +384,7 @@ namespace Host
             gameFlow.AudioManager = audio;
             gameFlow.LevelGenerator = generator;
             gameFlow.LevelViewInputLocker = Make("InputLocker", levelContent, true, false);
+            gameFlow.LevelViewInputLocker.AddComponent<Assets.Scripts.Utils.ClickArea>();
 
             flowersManager.AudioManager = audio;
             flowersManager.FlowerSpritesRoot = flowerSprites;

@@ -146,14 +146,19 @@ namespace Tests
 
         public static int Rank(string card) => int.Parse(Regex.Match(card.Split(':')[1], @"^[a-z](\d+)").Groups[1].Value);
 
-        /// <summary>Greedy deals, played again after each loss, until one is won.</summary>
-        public IEnumerable<string> WinLevel(int maxDeals = 12)
+        /// <summary>Greedy deals, played again after each loss, until one is won; the given tap, if
+        /// any, is typed while the win animation runs.</summary>
+        public IEnumerable<string> WinLevel(int maxDeals = 12, string tapWhileWinning = null)
         {
             for (var deal = 0; deal < maxDeals; deal++)
             {
                 foreach (var command in Greedy())
                 {
                     yield return command;
+                }
+                if (tapWhileWinning != null && ShownLine("field:") == null)
+                {
+                    yield return tapWhileWinning;
                 }
                 yield return "wait 6";
                 yield return "show";

@@ -91,10 +91,12 @@ namespace Tests
         public void Win_SavesProgressAndStreak_UnlocksTheNextLevelAndTheRewardFlower()
         {
             var game = new Game();
-            game.Play(Game.StartLevel.Concat(game.WinLevel()).Concat(Script()));
+            game.Play(Game.StartLevel.Concat(game.WinLevel(tapWhileWinning: "card remainder")).Concat(Script()));
 
             IEnumerable<string> Script()
             {
+                Assert.Contains("Host. Input is locked: remainder takes no tap.", game.Output);
+                Assert.Contains("  button Level/WonState/Continue", game.Shown);
                 Assert.Contains("  text Level/UnlockedFlower/FlowerText: New flower: Orchid", game.Shown);
                 Assert.Contains("FirebaseAnalytics. Event level_won, level_number = 1.", game.Output);
                 var prefs = game.Prefs();
