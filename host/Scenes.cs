@@ -484,7 +484,7 @@ namespace Host
             loading.TimeOut = 30;
             loading.Content = MakeText("Loading", loading.transform, "Loading...").gameObject;
             var removeBanner = Make<RemoveBannerPanel>("RemoveBannerPanel", canvas);
-            removeBanner.Panel = (RectTransform)Make("Panel", removeBanner.transform).transform;
+            removeBanner.Panel = (RectTransform)Make("Panel", removeBanner.transform, true, false).transform;
             removeBanner.TopButton = MakeButton("RemoveBannerTop", removeBanner.Panel, removeBanner.OnRemoveBanner).gameObject;
             removeBanner.BottomButton = MakeButton("RemoveBannerBottom", removeBanner.Panel, removeBanner.OnRemoveBanner).gameObject;
             removeBanner.AdNetworksManager = adNetworks;

@@ -133,7 +133,7 @@ namespace Tests
             Assert.Contains("DataMigrator. Device has old data file. Starting migration.", game.Output);
             Assert.Contains("  text Map/BannerOffset/Swipe/Root/Center/Level3/Statistics: Won 0/Lost 0", game.Shown);
             Assert.Contains("  image Map/BannerOffset/Swipe/Root/Center/Level3/Border: border_active", game.Shown);
-            Assert.DoesNotContain(game.Shown, a => a.StartsWith("  ad "));
+            Assert.DoesNotContain(game.Shown, a => a.StartsWith("  ad ") || a.Contains("RemoveBanner"));
             var prefs = game.Prefs();
             Assert.Equal("2", prefs["LevelProgress.1.LostAmount"]);
             Assert.Equal("4", prefs["LevelProgress.2.WinAmount"]);

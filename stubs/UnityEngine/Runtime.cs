@@ -150,7 +150,7 @@ namespace UnityEngine
         public static string deviceModel => RuntimeInformation.OSArchitecture + " " + Environment.MachineName;
         public static string deviceName => Environment.MachineName;
         public static string operatingSystem => RuntimeInformation.OSDescription;
-        public static string deviceUniqueIdentifier => Environment.MachineName.GetHashCode().ToString("x8");
+        public static string deviceUniqueIdentifier => Environment.MachineName.Aggregate(17, (hash, a) => hash * 31 + a).ToString("x8");
     }
 
     public static class Debug
