@@ -23,6 +23,16 @@ namespace Tests
         }
 
         [Fact]
+        public void IsAdjacent_WrapsKingAndAce_AndHoldsOnlyForNeighbours()
+        {
+            Assert.True(CardRank.King.IsAdjacent(CardRank.Ace));
+            Assert.True(CardRank.Ace.IsAdjacent(CardRank.King));
+            Assert.True(CardRank.Five.IsAdjacent(CardRank.Six));
+            Assert.False(CardRank.Five.IsAdjacent(CardRank.Five));
+            Assert.False(CardRank.Ace.IsAdjacent(CardRank.Three));
+        }
+
+        [Fact]
         public void GameEvent_HandlersChangedDuringAPublish_AreSafe_AndAnIdDropsAllItsHandlers()
         {
             var gameEvent = new GameEvent<int>();
