@@ -86,7 +86,7 @@ namespace Assets.Scripts
                     }
                 }
 
-                if (reader.Name == "level")
+                if (reader.Name == "level" && reader.NodeType == XmlNodeType.Element)
                 {
                     // Each level element must have all three attributes as integers or parsing
                     // throws.

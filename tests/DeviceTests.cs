@@ -127,7 +127,7 @@ namespace Tests
         {
             var game = new Game();
             File.WriteAllText(Path.Combine(game.DataPath, "data.xml"),
-                "<data><header lastPlayedLevel=\"3\"/><level number=\"1\" timesLost=\"2\" timesWon=\"1\"/><level number=\"2\" timesLost=\"0\" timesWon=\"4\"/></data>");
+                "<data><header lastPlayedLevel=\"3\"/><level number=\"1\" timesLost=\"2\" timesWon=\"1\"/><level number=\"2\" timesLost=\"0\" timesWon=\"4\"></level></data>");
             game.Play("click Levels\nshow");
 
             Assert.Contains("DataMigrator. Device has old data file. Starting migration.", game.Output);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -93,6 +94,15 @@ namespace Tests
                 Assert.Equal("screen: Level", game.Shown[0]);
                 Assert.NotEqual(deal, game.Shown.Where(a => a.StartsWith("  field:")));
             }
+
+            // A broken download keeps the bundled region links.
+            var broken = new Game().Saved("GameState.WasTutorialShown", "1");
+            var links = Path.Combine(broken.DataPath, "region_links.json");
+            File.WriteAllText(links, "{\"products\": [");
+            var parameters = broken.Type("Assets.Scripts.Static").GetProperty("GameParameters").GetValue(null);
+            parameters.GetType().GetField("RegionLinksUrl").SetValue(parameters, "file:" + links);
+            broken.Play(Game.StartLevel.Concat(new[] { "click New", "wait 0.3", "click Download" }));
+            Assert.Contains("Application. OpenURL: https://apps.example.com/apps/spider", broken.Output);
         }
 
         [Fact]
@@ -155,6 +165,8 @@ namespace Tests
                 yield return "click Start";
                 yield return "show";
                 Assert.Equal("  text Level/Tutorial/Tip: Welcome!", game.ShownLine("text Level/Tutorial/Tip"));
+                yield return "card remainder";
+                Assert.Contains("Host. Input is locked: remainder takes no tap.", game.Output);
                 yield return "wait 2";
                 yield return "card remainder";
                 var hidden = new List<string>();

@@ -136,10 +136,10 @@ namespace Tests
             game.Play(Game.StartLevel.Concat(new[] { "click New", "wait 0.3", "click CustomerService" }));
 
             var mail = game.Output.Split('\n').Single(a => a.StartsWith("Application. OpenURL: mailto:"));
-            Assert.StartsWith("Application. OpenURL: mailto:support@example.com?subject=Customer%20service&body=Hello,", mail);
-            Assert.Contains("%0AVersion:%201.0%0A", mail);
-            Assert.Contains("%0AGame%20language:%20en-US%0A", mail);
-            Assert.Contains("%0AFull%20version:%20not%20active", mail);
+            Assert.StartsWith("Application. OpenURL: mailto:support@example.com?subject=Customer%20service&body=Hello%2C", mail);
+            Assert.Contains("%0AVersion%3A%201.0%0A", mail);
+            Assert.Contains("%0AGame%20language%3A%20en-US%0A", mail);
+            Assert.Contains("%0AFull%20version%3A%20not%20active", mail);
             Assert.DoesNotContain("{", mail);
         }
 

@@ -8,7 +8,7 @@ namespace Assets.Scripts.Managers
         {
             // Subject and body are escaped separately so spaces and reserved characters survive
             // inside the mailto link.
-            var subject = System.Uri.EscapeUriString(Loc.EmailSubject);
+            var subject = System.Uri.EscapeDataString(Loc.EmailSubject);
             string mail = string.Format(
                 "mailto:{0}?subject={1}&body={2}",
                  GameParameters.SupportEmail,
@@ -41,7 +41,7 @@ namespace Assets.Scripts.Managers
                 applicationLanguage,
                 adsStatus,
                 string.Empty);
-            return System.Uri.EscapeUriString(body);
+            return System.Uri.EscapeDataString(body);
         }
     }
 }

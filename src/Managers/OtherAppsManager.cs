@@ -38,6 +38,7 @@ namespace Assets.Scripts.Managers
             if (www.error == null)
             {
                 _otherAppItems = ParseOtherAppItems(www.text);
+                _nextOtherAppItemIndex = 0;
             }
             else
             {

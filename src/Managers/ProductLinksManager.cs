@@ -24,7 +24,7 @@ namespace Assets.Scripts.Managers
     {
         public TextAsset DefaultRegionLinks;
 
-        private readonly Dictionary<string, ProductLinks> _products = new Dictionary<string, ProductLinks>();
+        private Dictionary<string, ProductLinks> _products = new Dictionary<string, ProductLinks>();
 
         public void Awake()
         {
@@ -37,9 +37,9 @@ namespace Assets.Scripts.Managers
         {
             Debug.Log("ProductLinksManager. Parse region links.");
             
-            // Cleared first, so the downloaded file fully replaces the bundled one. Add throws on
-            // a duplicate name, and a throw midway leaves a partial map.
-            _products.Clear();
+            // Filled apart and swapped in whole, so the downloaded file fully replaces the bundled
+            // one. Add throws on a duplicate name, and any throw keeps the previous map.
+            var products = new Dictionary<string, ProductLinks>();
             
             var jsonRoot = JSON.Parse(json);
             foreach (JSONNode productNode in jsonRoot["products"].AsArray)
@@ -56,8 +56,9 @@ namespace Assets.Scripts.Managers
                     }
                     productLinks.RegionLinks.Add(productKey, productNode[productKey]);
                 }
-                _products.Add(productId, productLinks);
+                products.Add(productId, productLinks);
             }
+            _products = products;
             
             Debug.Log("ProductLinksManager. Region links are parsed. Products count: " + _products.Count);
         }

@@ -73,7 +73,8 @@ namespace Assets.Scripts.Tutorial
 
             MetagameEvents.LevelGenerated.Publish();
 
-            InputLocker.SetActive(false);
+            // Locked through the welcome message: a move then would stop the first step's delay.
+            InputLocker.SetActive(true);
 
             SubscribeToEvents();
 
@@ -132,6 +133,7 @@ namespace Assets.Scripts.Tutorial
 
             yield return new WaitForSeconds(WelcomeMessageLifetime);
 
+            InputLocker.SetActive(false);
             // Steps must hold at least one entry.
             StartStep(Steps[_currentStepIndex]);
         }

@@ -12,7 +12,8 @@ namespace Assets.Scripts.Utils.GameEvents
         private static EventsListener CreateEventsListener(MonoBehaviour monoBehaviour)
         {
             // Reuses an existing listener, so repeated calls never stack extra components.
-            return monoBehaviour.GetComponent<EventsListener>() ?? monoBehaviour.gameObject.AddComponent<EventsListener>();
+            var eventsListener = monoBehaviour.GetComponent<EventsListener>();
+            return eventsListener != null ? eventsListener : monoBehaviour.gameObject.AddComponent<EventsListener>();
         }
 
         public static void Subscribe(this MonoBehaviour monoBehaviour, GameEvent gameEvent, Action action)
